@@ -1,0 +1,8 @@
+namespace EvdaZo;
+
+internal enum ExportFormat
+{
+    Csv,
+    Xlsx,
+    Pdf,
+}

@@ -1,0 +1,22 @@
+namespace EvdaZo.Models;
+
+internal sealed class RgmMaxMinPowerLogRecord : ILogRecord
+{
+    public required uint Time { get; init; }
+    public required uint Index { get; init; }
+    public required ValTime[] Channels { get; init; }
+
+    public DateTime Timestamp => UnixTime.ToLocal(Time);
+
+    public object[] ToRow()
+    {
+        var row = new List<object> { Timestamp, Index };
+        row.AddRange(Channels.SelectMany(c => new object[] { c.Val, c.When }));
+        return row.ToArray();
+    }
+
+    public static readonly string[] Headers =
+        new[] { "Zaman", "Kayıt No" }
+        .Concat(RgmPowerLogRecord.ChannelNames.SelectMany(n => new[] { $"{n} Değer", $"{n} Zaman" }))
+        .ToArray();
+}
