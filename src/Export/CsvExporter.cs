@@ -22,9 +22,9 @@ static class CsvExporter
 
     private static void WriteCsv(TextWriter writer, string[] headers, List<ILogRecord> records)
     {
-        writer.WriteLine(string.Join(';', headers.Select(Escape)));
+        writer.WriteLine(string.Join(";", headers.Select(Escape)));
         foreach (var r in records)
-            writer.WriteLine(string.Join(';', r.ToRow().Select(FormatCell).Select(Escape)));
+            writer.WriteLine(string.Join(";", r.ToRow().Select(FormatCell).Select(Escape)));
     }
 
     private static string FormatCell(object? value) => value switch

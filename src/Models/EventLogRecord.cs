@@ -1,28 +1,47 @@
-namespace EvdaZo.Models;
+using System;
 
-/// <summary>RGM-3C event record: events over a time range, up to three designated channels per index.</summary>
-internal sealed class EventLogRecord : ILogRecord
+namespace EvdaZo.Models
 {
-    public required uint StartTime { get; init; }
-    public required uint EndTime { get; init; }
-    public required uint Index { get; init; }
-    public required EventLogEntry Event1 { get; init; }
-    public required EventLogEntry Event2 { get; init; }
-    public required EventLogEntry Event3 { get; init; }
-
-    public DateTime Timestamp => UnixTime.ToLocal(StartTime);
-
-    public object[] ToRow() => new object[]
+    internal sealed class EventLogRecord : ILogRecord
     {
-        Timestamp, UnixTime.ToLocal(EndTime), Index,
-        Event1.Id, Event1.Channel,
-        Event2.Id, Event2.Channel,
-        Event3.Id, Event3.Channel,
-    };
+        public required uint EndTime { get; init; }
+        public required uint StartTime { get; init; }
+        public required uint Index { get; init; }
+        public required float Duration { get; init; }
+        public required ushort LogType { get; init; }
+        public required ushort Type { get; init; }
+        public required uint Source { get; init; }
+        public required uint Param1 { get; init; }
+        public required uint Param2 { get; init; }
+        public required float HighSet { get; init; }
+        public required float LowSet { get; init; }
+        public required float HighVal { get; init; }
+        public required float LowVal { get; init; }
+        public required uint AlarmIndex { get; init; }
 
-    public static readonly string[] Headers =
-    {
-        "Başlangıç Zamanı", "Bitiş Zamanı", "Kayıt No",
-        "Olay 1", "Ölçüm 1", "Olay 2", "Ölçüm 2", "Olay 3", "Ölçüm 3",
-    };
+        public DateTime Timestamp => UnixTime.ToLocal(EndTime);
+
+        public static string LogTypeName(ushort t) => t switch
+        {
+            1 => "Alarm Başladı",
+            2 => "Alarm Bitti",
+            3 => "Olay",
+            _ => $"Bilinmeyen ({t})"
+        };
+
+        public object[] ToRow() => new object[]
+        {
+            Timestamp,
+            UnixTime.ToLocal(StartTime),
+            Index, LogTypeName(LogType), Type, Source, Param1, Param2,
+            HighSet, LowSet, HighVal, LowVal, AlarmIndex
+        };
+
+        public static readonly string[] Headers =
+        {
+            "Bitiş Zamanı", "Başlangıç Zamanı", "Kayıt No", "Kayıt Türü",
+            "Tip", "Kaynak", "Param1", "Param2",
+            "Üst Eşik", "Alt Eşik", "Üst Değer", "Alt Değer", "Alarm No"
+        };
+    }
 }

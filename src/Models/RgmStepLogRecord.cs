@@ -4,7 +4,7 @@ namespace EvdaZo.Models;
 internal sealed class RgmStepLogRecord : ILogRecord
 {
     public required uint EndTime { get; init; }
-    public required uint? StartTime { get; init; }
+    public uint? StartTime { get; init; }
     public required uint Index { get; init; }
     public required RgmStepEntry[] Steps { get; init; }
 
@@ -12,30 +12,23 @@ internal sealed class RgmStepLogRecord : ILogRecord
 
     public object[] ToRow()
     {
-        var row = new List<object> { Timestamp, StartTime is null ? (object)string.Empty : UnixTime.ToLocal(StartTime.Value), Index };
-        foreach (var s in Steps)
-            row.AddRange(new object[] { s.Import, s.Export, s.IndActive, s.IndInactive, s.CapActive, s.ActiveEnergyTime, s.ReactiveEnergyTime, s.ApparentTime, s.OverloadTime, s.Index });
+        var row = new List<object> { Timestamp, StartTime is { } st ? UnixTime.ToLocal(st) : (object)"" , Index };
+        row.AddRange(Steps.SelectMany(s => new object[]
+        {
+            s.Val, s.L1, s.L2, s.L3, s.Hour, s.Count, s.LastUpdate, s.RCTimeCounter, s.Status, s.DefectStatus,
+        }));
         return row.ToArray();
     }
 
-    public static readonly string[] Headers = BuildHeaders();
-
-    private static string[] BuildHeaders()
-    {
-        var h = new List<string> { "Zaman", "Başlangıç Zamanı", "Kayıt No" };
-        for (var i = 1; i <= 6; i++)
+    public static readonly string[] Headers =
+        new[] { "Bitiş Zamanı", "Başlangıç Zamanı", "Kayıt No" }
+        .Concat(Enumerable.Range(1, 6).SelectMany(i => new[]
         {
-            h.Add($"Adım {i} Aktif Çekiş");
-            h.Add($"Adım {i} Aktif Verme");
-            h.Add($"Adım {i} Endüktif Reaktif");
-            h.Add($"Adım {i} Endüktif Olmayan");
-            h.Add($"Adım {i} Kapasitif Reaktif");
-            h.Add($"Adım {i} Aktif Enerji Çalışma Süresi");
-            h.Add($"Adım {i} Reaktif Enerji Çalışma Süresi");
-            h.Add($"Adım {i} Görünür Çalışma Süresi");
-            h.Add($"Adım {i} Aşırı Yükleme Süresi");
-            h.Add($"Adım {i} Kayıt No");
-        }
-        return h.ToArray();
-    }
+            $"Kademe{i} Değer",
+            $"Kademe{i} L1", $"Kademe{i} L2", $"Kademe{i} L3",
+            $"Kademe{i} Saat", $"Kademe{i} Sayaç",
+            $"Kademe{i} SonGüncelleme(?)", $"Kademe{i} RCSayacı(?)",
+            $"Kademe{i} Durum(?)", $"Kademe{i} ArızaDurumu(?)",
+        }))
+        .ToArray();
 }

@@ -13,6 +13,7 @@ namespace EvdaZo.Models
         float Val, float L1, float L2, float L3, float Hour,
         uint Count, uint LastUpdate, uint RCTimeCounter, uint Status, ushort DefectStatus);
 
+    /// <summary>RGM-3C load profile record: band-by-band import energy.</summary>
     internal sealed class RgmLoadProfileLogRecord : ILogRecord
     {
         public required uint EndTime { get; init; }
@@ -41,6 +42,7 @@ namespace EvdaZo.Models
             .Concat(ConsumptionNames).ToArray();
     }
 
+    /// <summary>RGM-3C voltage record: avg/max/min for Uln/Ull/Frequency/Unbalance.</summary>
     internal sealed class RgmVoltageLogRecord : ILogRecord
     {
         public required uint EndTime { get; init; }
@@ -69,6 +71,7 @@ namespace EvdaZo.Models
             .ToArray();
     }
 
+    /// <summary>RGM-3C current record: avg/max/min for I1..I3 + In.</summary>
     internal sealed class RgmCurrentLogRecord : ILogRecord
     {
         public required uint EndTime { get; init; }
@@ -96,6 +99,7 @@ namespace EvdaZo.Models
             .ToArray();
     }
 
+    /// <summary>RGM-3C power record: one value per power channel.</summary>
     internal sealed class RgmPowerLogRecord : ILogRecord
     {
         public required uint EndTime { get; init; }
@@ -122,6 +126,7 @@ namespace EvdaZo.Models
             new[] { "Bitiş Zamanı", "Başlangıç Zamanı", "Kayıt No" }.Concat(ChannelNames).ToArray();
     }
 
+    /// <summary>RGM-3C THD record: avg/max/min for Uln/Ull/I (+In).</summary>
     internal sealed class RgmThdLogRecord : ILogRecord
     {
         public required uint EndTime { get; init; }
@@ -150,6 +155,7 @@ namespace EvdaZo.Models
             .ToArray();
     }
 
+    /// <summary>RGM-3C energy record: ten tariff energies plus per-slot raw energy and reactive totals.</summary>
     internal sealed class RgmEnergyLogRecord : ILogRecord
     {
         public required uint Time { get; init; }
@@ -183,6 +189,7 @@ namespace EvdaZo.Models
             .ToArray();
     }
 
+    /// <summary>RGM-3C max/min values record: 13 channels, each with a value and the time it occurred.</summary>
     internal sealed class RgmMaxMinValuesLogRecord : ILogRecord
     {
         public required uint Time { get; init; }

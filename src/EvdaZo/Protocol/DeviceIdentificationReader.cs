@@ -21,13 +21,13 @@ internal static class DeviceIdentificationReader
 
         return new DeviceIdentification(
             VendorId: (byte)(vendorOemReg >> 24),
-            OemId: (byte)(vendorOemReg >> 16),
-            DeviceId: (byte)(vendorOemReg >> 8),
-            MemoryId: (byte)vendorOemReg,
-            Hash: hash,
-            ProgrammerVersion: PackedVersion.FromUInt32(programmerVer),
-            ProgramVersion: PackedVersion.FromUInt32(programVer),
-            VendorVersion: PackedVersion.FromUInt32(vendorVer),
+            ProductSeries: (byte)(vendorOemReg >> 16),
+            ModelReserved: (byte)(vendorOemReg >> 8),
+            HardwareRevisionByte: (byte)vendorOemReg,
+            SerialNumber: hash,
+            BootVersion: PackedVersion.FromUInt32(programmerVer),
+            SoftwareVersion: PackedVersion.FromUInt32(programVer),
+            HardwareRevision: PackedVersion.FromUInt32(vendorVer),
             ModbusTableVersion: PackedVersion.FromUInt32(modbusTableVer));
     }
 

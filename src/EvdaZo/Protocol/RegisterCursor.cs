@@ -28,7 +28,7 @@ internal sealed class RegisterCursor(byte[] buffer)
         return value;
     }
 
-    public float ReadFloat() => BitConverter.Int32BitsToSingle((int)ReadUInt32());
+    public float ReadFloat() => BitConverter.ToSingle(BitConverter.GetBytes(ReadUInt32()), 0);
 
     public ulong ReadUInt64()
         => ((ulong)ReadUInt16() << 48) | ((ulong)ReadUInt16() << 32) | ((ulong)ReadUInt16() << 16) | ReadUInt16();
