@@ -25,15 +25,23 @@ public sealed class SerialTests : IDisposable
         var deadline = DateTime.UtcNow.AddSeconds(10);
         while (!(File.Exists($"{_folder}/program") && File.Exists($"{_folder}/device")) && DateTime.UtcNow < deadline)
             Thread.Sleep(20);
-        _device = new SerialPort($"{_folder}/device", 115200);
-        _device.Open();
-        _link = new SerialLink($"{_folder}/program", 115200);
+        try
+        {
+            _device = new SerialPort($"{_folder}/device", 115200);
+            _device.Open();
+            _link = new SerialLink($"{_folder}/program", 115200);
+        }
+        catch
+        {
+            Dispose();
+            throw;
+        }
     }
 
     public void Dispose()
     {
-        _link.Dispose();
-        _device.Close();
+        _link?.Dispose();
+        _device?.Close();
         _socat.Kill();
         _socat.WaitForExit();
         Directory.Delete(_folder, recursive: true);
