@@ -84,11 +84,13 @@ internal sealed class ModbusRtuClient
         _link.DiscardBuffers();
         _link.Write(request);
 
-        byte[] resp = _link.ReadExact(8, timeoutMs);
+        // Istisna yaniti 5 byte: slave adr + fonksiyon|0x80 + istisna kodu + 2 byte CRC.
+        byte[] resp = _link.ReadExact(5, timeoutMs);
 
         if ((resp[1] & 0x80) != 0)
             throw new ModbusExceptionException(resp[1], resp[2]);
 
+        resp = resp.Concat(_link.ReadExact(3, timeoutMs)).ToArray();
         return resp.AsSpan(0, 6).SequenceEqual(request.AsSpan(0, 6));
     }
 
@@ -120,11 +122,14 @@ internal sealed class ModbusRtuClient
         _link.DiscardBuffers();
         _link.Write(request);
 
-        // Yanit 8 byte: slave adr + 0x10 + baslangic adr + kayit sayisi + 2 byte CRC.
-        byte[] resp = _link.ReadExact(8, timeoutMs);
+        // Yanit 8 byte: slave adr + 0x10 + baslangic adr + kayit sayisi + 2 byte CRC;
+        // istisna yaniti 5 byte.
+        byte[] resp = _link.ReadExact(5, timeoutMs);
 
         if ((resp[1] & 0x80) != 0)
             throw new ModbusExceptionException(resp[1], resp[2]);
+
+        _link.ReadExact(3, timeoutMs);
     }
 
     private static void WriteCrc(byte[] req)
