@@ -15,6 +15,7 @@ internal class ReportForm : Form
     private readonly DateTime _from;
     private readonly DateTime _to;
     private CancellationTokenSource? _cts;
+    private bool _closeAfterRead;
 
     private TabControl tabs = null!;
     private ProgressBar progressBar = null!;
@@ -36,6 +37,15 @@ internal class ReportForm : Form
         _to = to;
         InitializeComponent();
         Shown += async (_, _) => await RunReadAsync();
+        // Okuma surerken kapatilirsa okuma iptal edilir; form okuma bitince kapanir.
+        FormClosing += (_, e) =>
+        {
+            if (_cts is not null && btnCancel.Enabled)
+            {
+                _closeAfterRead = e.Cancel = true;
+                _cts.Cancel();
+            }
+        };
     }
 
     private void InitializeComponent()
@@ -161,6 +171,9 @@ internal class ReportForm : Form
         lblStatus.Text = !_cts.IsCancellationRequested
             ? $"Tamamlandı — toplam {_results.Values.Sum(r => r.Count)} kayıt."
             : "İptal edildi.";
+
+        if (_closeAfterRead)
+            Close();
     }
 
     private void PopulateGrid(Enum type, List<ILogRecord> records)

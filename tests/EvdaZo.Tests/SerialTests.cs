@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO.Ports;
+using System.Windows.Forms;
 using EvdaZo.Models;
 using EvdaZo.Protocol;
 using MeterStandIn;
@@ -98,6 +99,29 @@ public sealed class SerialTests : IDisposable
         using var cancelled = new CancellationTokenSource();
         cancelled.Cancel();
         Assert.Throws<OperationCanceledException>(() => service.ReadRange(modbus, family, RgmLogType.Event, DateTime.MinValue, DateTime.Now, null, cancelled.Token));
+    }
+
+    [Fact]
+    public void ExceptionAnswerToAWrite_IsAModbusException()
+    {
+        var modbus = Serve(new Meter());
+
+        Assert.Equal(0x01, Assert.Throws<ModbusExceptionException>(() => modbus.WriteSingleRegister(100, 1)).ExceptionCode);
+        Assert.Equal(0x01, Assert.Throws<ModbusExceptionException>(() => modbus.WriteMultipleRegisters(100, [1])).ExceptionCode);
+    }
+
+    [Fact]
+    public void ClosingTheReport_WhileReading_EndsTheReadFirst()
+    {
+        var modbus = Serve(new Meter { Records = 2000 });
+        var family = LogFamilyFactory.Create(DeviceFamily.Multi256, default);
+        using var form = new ReportForm(modbus, family, family.AllTypes.ToList(), DateTime.MinValue, DateTime.Now);
+        form.Shown += (_, _) => form.Close();
+
+        form.ShowDialog();
+
+        Assert.Contains(form.Controls.Cast<Control>(), c => c.Text == "İptal edildi.");
+        Assert.False(form.Controls.Cast<Control>().Single(c => c.Text == "İptal").Enabled);
     }
 
     [Fact]
