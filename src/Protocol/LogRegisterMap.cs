@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 namespace EvdaZo.Protocol;
 
@@ -34,12 +33,4 @@ internal static class LogRegisterMap
         LogType.System => (8064, 26),
         _ => throw new ArgumentOutOfRangeException(nameof(type)),
     };
-}
-
-internal sealed partial class ModbusExceptionException : IOException
-{
-    public byte FunctionCode { get; }
-    public byte ExceptionCode { get; }
-
-    public bool IsSlaveBusy => ExceptionCode == 0x06;
 }
