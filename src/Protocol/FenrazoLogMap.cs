@@ -77,7 +77,7 @@ internal static class FenrazoLogMap
         var (_, docLength) = LogRegisterMap.DataWindow(type);
         // Ayrılmış kanal içeren tiplerde okuma penceresi 6 kelime kısaltılır.
         var length = LogRecordParsers.HasReservedChannel(type, fenrazoMap: false)
-            ? docLength - 6
+            ? docLength - LogRecordParsers.ReservedChannelRegisters
             : docLength;
         return (DataStart(Slot(type)), (ushort)length);
     }

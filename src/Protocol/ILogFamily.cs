@@ -34,8 +34,8 @@ internal interface ILogFamily
 
 internal sealed class Multi256LogFamily(bool fenrazoMap) : ILogFamily
 {
-    public ushort LogIndexStartAddress => fenrazoMap ? (ushort)7800 : LogRegisterMap.LogIndexStartAddress;
-    public ushort LogTimeStartAddress => fenrazoMap ? (ushort)7900 : LogRegisterMap.LogTimeStartAddress;
+    public ushort LogIndexStartAddress => fenrazoMap ? FenrazoLogMap.LogIndexStartAddress : LogRegisterMap.LogIndexStartAddress;
+    public ushort LogTimeStartAddress => fenrazoMap ? FenrazoLogMap.LogTimeStartAddress : LogRegisterMap.LogTimeStartAddress;
     public IEnumerable<Enum> AllTypes => Enum.GetValues(typeof(LogType)).Cast<Enum>();
     public (ushort DataBaseAddress, ushort RegisterCount) DataWindow(Enum type) => fenrazoMap ? FenrazoLogMap.DataWindow((LogType)type) : LogRegisterMap.DataWindow((LogType)type);
     public int TypeIndex(Enum type) => fenrazoMap ? FenrazoLogMap.Slot((LogType)type) : LogRegisterMap.TypeIndex((LogType)type);
@@ -46,8 +46,8 @@ internal sealed class Multi256LogFamily(bool fenrazoMap) : ILogFamily
 
 internal sealed class RgmLogFamily(bool fenrazoMap) : ILogFamily
 {
-    public ushort LogIndexStartAddress => fenrazoMap ? (ushort)7800 : (ushort)19584;
-    public ushort LogTimeStartAddress => fenrazoMap ? (ushort)7900 : (ushort)19712;
+    public ushort LogIndexStartAddress => fenrazoMap ? FenrazoLogMap.LogIndexStartAddress : RgmLogRegisterMap.LogIndexStartAddress;
+    public ushort LogTimeStartAddress => fenrazoMap ? FenrazoLogMap.LogTimeStartAddress : RgmLogRegisterMap.LogTimeStartAddress;
     public IEnumerable<Enum> AllTypes => Enum.GetValues(typeof(RgmLogType)).Cast<Enum>();
     public (ushort DataBaseAddress, ushort RegisterCount) DataWindow(Enum type) => fenrazoMap ? FenrazoLogMap.DataWindow((RgmLogType)type) : RgmLogRegisterMap.DataWindow((RgmLogType)type);
     public int TypeIndex(Enum type) => fenrazoMap ? FenrazoLogMap.Slot((RgmLogType)type) : RgmLogRegisterMap.TypeIndex((RgmLogType)type);
