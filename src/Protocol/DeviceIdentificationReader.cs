@@ -13,10 +13,10 @@ internal static class DeviceIdentificationReader
         byte[] regs = modbus.ReadHoldingRegisters(StartAddress, RegisterCount, timeoutMs);
 
         uint vendorOemReg = ReadBE32(regs, 0);
-        uint hash = ReadBE32Swapped(regs, 4);
-        uint programmerVer = ReadBE32(regs, 8);
-        uint programVer = ReadBE32(regs, 12);
-        uint vendorVer = ReadBE32(regs, 16);
+        uint serialNumber = ReadBE32Swapped(regs, 4);
+        uint bootVer = ReadBE32(regs, 8);
+        uint softwareVer = ReadBE32(regs, 12);
+        uint hardwareVer = ReadBE32(regs, 16);
         uint modbusTableVer = ReadBE32(regs, 20);
 
         return new DeviceIdentification(
@@ -24,10 +24,10 @@ internal static class DeviceIdentificationReader
             ProductSeries: (byte)(vendorOemReg >> 16),
             ModelReserved: (byte)(vendorOemReg >> 8),
             HardwareRevisionByte: (byte)vendorOemReg,
-            SerialNumber: hash,
-            BootVersion: PackedVersion.FromUInt32(programmerVer),
-            SoftwareVersion: PackedVersion.FromUInt32(programVer),
-            HardwareRevision: PackedVersion.FromUInt32(vendorVer),
+            SerialNumber: serialNumber,
+            BootVersion: PackedVersion.FromUInt32(bootVer),
+            SoftwareVersion: PackedVersion.FromUInt32(softwareVer),
+            HardwareRevision: PackedVersion.FromUInt32(hardwareVer),
             ModbusTableVersion: PackedVersion.FromUInt32(modbusTableVer));
     }
 

@@ -12,10 +12,10 @@ internal static class LogRecordParsers
     public static bool HasReservedChannel(LogType type, bool fenrazoMap) => !fenrazoMap && type is LogType.Voltage or LogType.Current;
 
     /// <summary>
-    /// Her kanal icin Avg/Max/Min float uclusunu okur; <paramref name="nullChannelAfter"/>
+    /// Her kanal icin Avg/Max/Min float uclusunu okur; <paramref name="reservedChannelAfter"/>
     /// kanalindan sonra yedek registerlari atlar.
     /// </summary>
-    private static AvgMaxMin ReadChannelTriples(RegisterCursor cursor, int channelCount, int nullChannelAfter = -1)
+    private static AvgMaxMin ReadChannelTriples(RegisterCursor cursor, int channelCount, int reservedChannelAfter = -1)
     {
         var avg = new float[channelCount];
         var max = new float[channelCount];
@@ -27,7 +27,7 @@ internal static class LogRecordParsers
             max[c] = cursor.ReadFloat();
             min[c] = cursor.ReadFloat();
 
-            if (c == nullChannelAfter)
+            if (c == reservedChannelAfter)
                 cursor.SkipRegisters(ReservedChannelRegisters);
         }
 

@@ -51,7 +51,7 @@ internal sealed class LogRecordReader
     /// <summary>
     /// Cihaz "slave busy" istisnasi dondurdugu surece kisa beklemelerle yeniden dener.
     /// </summary>
-    private static byte[]? ReadWithBusyRetry(Func<byte[]?> read, string takeoverReason)
+    private static byte[]? ReadWithBusyRetry(Func<byte[]?> read, string failureMessage)
     {
         const int MaxAttempts = 30;
         for (int attempt = 0; attempt < MaxAttempts; attempt++)
@@ -65,7 +65,7 @@ internal sealed class LogRecordReader
                 Thread.Sleep(20);
             }
         }
-        throw new IOException(takeoverReason);
+        throw new IOException(failureMessage);
     }
 
     /// <summary>

@@ -137,17 +137,17 @@ internal static class RgmLogRecordParsers
         var steps = new RgmStepEntry[6];
         for (var i = 0; i < 6; i++)
         {
-            var import = c.ReadFloat();
-            var export = c.ReadFloat();
-            var indActive = c.ReadFloat();
-            var indInactive = c.ReadFloat();
-            var capActive = c.ReadFloat();
-            var activeEnergyTime = c.ReadUInt32();
-            var reactiveEnergyTime = c.ReadUInt32();
-            var apparentTime = c.ReadUInt32();
-            var overloadTime = c.ReadUInt32();
-            var index = c.ReadUInt16();
-            steps[i] = new RgmStepEntry(import, export, indActive, indInactive, capActive, activeEnergyTime, reactiveEnergyTime, apparentTime, overloadTime, index);
+            var val = c.ReadFloat();
+            var l1 = c.ReadFloat();
+            var l2 = c.ReadFloat();
+            var l3 = c.ReadFloat();
+            var hour = c.ReadFloat();
+            var count = c.ReadUInt32();
+            var lastUpdate = c.ReadUInt32();
+            var rcTimeCounter = c.ReadUInt32();
+            var status = c.ReadUInt32();
+            var defectStatus = c.ReadUInt16();
+            steps[i] = new RgmStepEntry(val, l1, l2, l3, hour, count, lastUpdate, rcTimeCounter, status, defectStatus);
         }
         return steps;
     }
