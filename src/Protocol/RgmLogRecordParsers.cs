@@ -89,13 +89,12 @@ internal static class RgmLogRecordParsers
         var index = c.ReadUInt32();
 
         var energy = new ulong[10];
-        var rawEnergy = new float[10];
         var rEnergy = new ulong[10];
         for (var i = 0; i < 10; i++)
         {
             energy[i] = c.ReadUInt64();
         }
-        rawEnergy = ReadFloats(c, 10);
+        var rawEnergy = ReadFloats(c, 10);
         for (var i = 0; i < 10; i++)
         {
             rEnergy[i] = c.ReadUInt64();
